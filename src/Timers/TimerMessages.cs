@@ -1,0 +1,108 @@
+using Eco.Welbeto.Helpers;
+using Eco.Welbeto.Timed.Entities;
+using Eco.Gameplay.Players;
+using Eco.Shared.Utils;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Eco.Welbeto.Timed.Timers
+{
+    /// <summary>
+    /// Runs repeating interval messages; TimeLeft is in milliseconds and Ticker removes 1000 per
+    /// call.
+    /// </summary>
+    public class TimerMessages
+    {
+		private static List<TimerMessage> messagesList = new List<TimerMessage>();
+
+		public static void Initializer()
+		{
+			//check if null and any timermessages set
+			messagesList = TimedMessagesDirector.Config.TimerMessages;
+
+			if (messagesList != null && messagesList.Count > 0 && messagesList.Any(m => m.Initiated == false && m.Active == true))
+			{
+				var tInms = messagesList.FindAll(tmu => tmu.Initiated == false && tmu.Active == true);
+
+				lock (TimedMessagesDirector.timerListLocker)
+				{
+					//init timer
+					tInms.ForEach(tmu => tmu.TimeLeft = tmu.TimerMinutes*60000);
+					tInms.ForEach(tmu => tmu.Initiated = true);
+				}
+
+				tInms.ForEach(i => Textual.WriteLine(Textual.LocalizeFormat("Initialized Timer Message: {0}", i.Title), true, Log.LogType.Console));
+
+			}
+		}
+
+		public static void Triggerer()
+		{
+			//check if null and any timermessages are ready
+			messagesList = TimedMessagesDirector.Config.TimerMessages;
+
+			// TimeLeft can drop below zero between checks, so anything at or under zero counts as
+			// due.
+			if (messagesList != null && messagesList.Count > 0 && messagesList.Any(m => m.Initiated == true && m.Active == true && m.TimeLeft <= 0))
+			{
+				var tMs = messagesList.FindAll(m => m.Initiated == true && m.Active == true && m.TimeLeft <= 0);
+
+				lock (TimedMessagesDirector.timerListLocker)
+				{
+					//reset interval for next triggering
+					tMs.ForEach(m2 => m2.TimeLeft = m2.TimerMinutes*60000);
+					//send chat message
+					tMs.ForEach(m1 => Chat.SendAll("<size=24><color=yellow>SERVER: </color><color=white>" + m1.Message));
+				}
+
+				foreach (var message in tMs)
+                {
+					if (message.ShowAsPopup == true)
+					{
+							try
+							{
+								// A failing user stops the ForEach, so later users miss this
+								// pop-up.
+								UserManager.OnlineUsers.ForEach(p => p.Player.OpenInfoPanel(
+								Textual.LocalizeStr("Server Announcement"),
+								message.Message,
+								p.Name + "announcement"));
+							}
+							catch (Exception exc)
+							{
+								Errors.ErrorConsoleUIUserOffline(exc);
+							}
+					}
+				}
+
+
+			}
+		}
+
+		public static void Ticker()
+		{
+			messagesList = TimedMessagesDirector.Config.TimerMessages;
+			bool listIsGood = messagesList != null && messagesList.Count > 0;
+			// Unlike the scheduled runner, this also requires Active.
+			bool anyAreInitiated = listIsGood && messagesList.Any(m => m.Initiated == true && m.Active == true);
+
+			if (listIsGood && messagesList.Any(d => d.Active == false && d.Initiated == true))
+			{
+				// Disabled entries lose Initiated so re-enabling them restarts the full interval
+				// through Initializer.
+				var toUnInitiate = messagesList.Where(d => d.Initiated == true && d.Active == false).ToList();
+				toUnInitiate.ForEach(e => e.Initiated = false);
+				toUnInitiate.ForEach(e => Textual.WriteLine(Textual.LocalizeFormat("Disabled Timer Message: {0}", e.Title), true, Log.LogType.Console));
+			}
+			
+			if (anyAreInitiated)
+			{
+				lock (TimedMessagesDirector.timerListLocker)
+				{
+					messagesList.Where(m => m.Initiated == true && m.Active == true).ToList().ForEach(m => m.TimeLeft -= 1000);
+				}
+			}
+		}
+    }
+}
