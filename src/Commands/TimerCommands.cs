@@ -9,7 +9,7 @@ using Eco.Welbeto.Helpers;
 using Eco.Welbeto.Timed.Entities;
 using Eco.Shared.Utils;
 using static Eco.Welbeto.Helpers.Textual;
-using static Eco.Welbeto.Timed.Commands.Errors;
+using static Eco.Welbeto.Timed.Errors;
 using static Eco.Welbeto.Helpers.Display;
 
 namespace Eco.Welbeto.Timed.Commands
