@@ -119,12 +119,12 @@ namespace Eco.Welbeto.Timed
         public static string FormatTimeLeftShortTimers(TimerMessage timerMessage, bool console = false)
         {
             // TimeLeft on timer messages is in milliseconds. For example, 5,400,000 becomes
-            // 01h30m00s.
+            // 01h30m00s. Hours are the total, so 90,000,000 becomes 25h00m00s.
             TimeSpan timeLeft = TimeSpan.FromMilliseconds(timerMessage.TimeLeft);
 
             if (!console)
             {
-                return "<color=yellow>" + timeLeft.ToString(@"hh") + "</color>"
+                return "<color=yellow>" + ((int)timeLeft.TotalHours).ToString("D2") + "</color>"
                     + "<color=white><size=14>" + "h" + "</size></color>"
                     + "<color=yellow>" + timeLeft.ToString(@"mm") + "</color>"
                     + "<color=white><size=14>" + "m" + "</size></color>"
@@ -133,7 +133,7 @@ namespace Eco.Welbeto.Timed
             }
             else
             {
-                return timeLeft.ToString(@"hh") + "h" + timeLeft.ToString(@"mm") + "m" + timeLeft.ToString("ss") + "s";
+                return ((int)timeLeft.TotalHours).ToString("D2") + "h" + timeLeft.ToString(@"mm") + "m" + timeLeft.ToString("ss") + "s";
             }
         }
 
@@ -200,7 +200,7 @@ namespace Eco.Welbeto.Timed
                 "<color=green>",
                 msg.Title,
                 $"</color>",
-                $"<color=yellow>" + timeSpan.ToString(@"hh") + "</color>"
+                $"<color=yellow>" + ((int)timeSpan.TotalHours).ToString("D2") + "</color>"
                 + $"<color=white>" + "<size=14>" + "h" + $"</size>" 
                 + $"<color=yellow>" + timeSpan.ToString(@"mm") + "</color>" 
                 + $"<color=white>" + "<size=14>" + "m" + $"</size>" 

@@ -262,13 +262,14 @@ namespace Eco.Welbeto.Timed.Commands
             // The new values are written to target and then again to whatever
             // GetMatchScheduledMessage(target) returns. Both writes happen under the list lock, so
             // a scheduler reading under the same lock never sees the hour updated without the
-            // minutes.
+            // minutes. Clearing Initiated has the initializer re-arm it with the new time.
             lock (TimedMessagesDirector.schedListLocker)
             {
                 target.Hour = hour;
                 target.Minutes = minutes;
                 Helpers.GetMatchScheduledMessage(target).Hour = target.Hour;
                 Helpers.GetMatchScheduledMessage(target).Minutes = target.Minutes;
+                target.Initiated = false;
             }
 
             lock (TimedMessagesDirector.configSaveLocker)

@@ -54,9 +54,6 @@ namespace Eco.Welbeto.Timed.Timers
             {
                 foreach (ScheduledMessage sMessage in messagesList.FindAll(m => m.Initiated == true && m.Active == true && Helpers.CheckScheduledTrigger(m)))
                 {
-                    // The console text is built before TimeLeft is reset below.
-                    string consoleOutput = Textual.LocalizeFormat("Scheduled message: {0} has been announced. Next announcement in {1}", sMessage.Title, Helpers.FormatTimeLeftShortTimers(sMessage, true));
-
                     //reset interval for next triggering
                     lock (TimedMessagesDirector.schedListLocker)
                     {
@@ -64,6 +61,8 @@ namespace Eco.Welbeto.Timed.Timers
                         // just past the trigger moment.
                         sMessage.TimeLeft = Helpers.GetTimeLeft(DateTime.Now.AddSeconds(1).ToString("HH:mm:ss"), sMessage.TriggerTime);
                     }
+                    // The console text is built after the reset, so it names the next countdown.
+                    string consoleOutput = Textual.LocalizeFormat("Scheduled message: {0} has been announced. Next announcement in {1}", sMessage.Title, Helpers.FormatTimeLeftShortTimers(sMessage, true));
                     //CHAT
                     //send the message
                     Chat.SendAll("<size=24><color=yellow>SERVER: </color><color=white>" + sMessage.Message);
