@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Eco.Core.Utils;
@@ -43,12 +44,15 @@ namespace Tests
             // The first run put the shared sample lists into the config: read the file back so that
             // no test changes those samples for the tests after it.
             TimedMessagesDirector.ReloadConfig();
+            Mark();
             if (!monitorStarted)
             {
                 plugin.Initialize(new TimedTask());
                 monitorStarted = true;
             }
         }
+
+        protected static Config Config => TimedMessagesDirector.Config;
 
         protected static string ConfigFile => Path.Combine("Configs", "TimedMessages.json");
 
@@ -57,8 +61,16 @@ namespace Tests
         /// </summary>
         protected TimedMessagesDirector Load()
         {
-            mark = Printed().Length;
+            Mark();
             return new TimedMessagesDirector();
+        }
+
+        /// <summary>
+        /// WaitFor looks at what is printed from here on.
+        /// </summary>
+        protected void Mark()
+        {
+            mark = Printed().Length;
         }
 
         /// <summary>
@@ -76,13 +88,27 @@ namespace Tests
         /// </summary>
         protected bool WaitFor(string pattern, int seconds)
         {
+            return Until(() => Regex.IsMatch(Printed().Substring(mark), pattern), seconds);
+        }
+
+        protected static bool Until(Func<bool> condition, int seconds)
+        {
             for (int i = 0; i < seconds * 10; i++)
             {
-                if (Regex.IsMatch(Printed().Substring(mark), pattern))
+                if (condition())
                     return true;
                 Thread.Sleep(100);
             }
-            return false;
+            return condition();
+        }
+
+        /// <summary>
+        /// Waits until the initializer has armed every active message.
+        /// </summary>
+        protected static void Armed()
+        {
+            Assert.True(Until(() => Config.TimerMessages.All(m => m.Initiated || !m.Active)
+                && Config.ScheduledMessages.All(m => m.Initiated || !m.Active), 3));
         }
 
         private static string Printed()

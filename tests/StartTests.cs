@@ -1,6 +1,7 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Eco.Welbeto.Timed;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -22,8 +23,28 @@ namespace Tests
             Run("/timer-Del Cats");
             Load();
 
-            Assert.Equal(3, TimedMessagesDirector.Config.TimerMessages.Count);
-            Assert.DoesNotContain(TimedMessagesDirector.Config.TimerMessages, m => m.Title.StartsWith("Cats"));
+            Assert.Equal(3, Config.TimerMessages.Count);
+            Assert.DoesNotContain(Config.TimerMessages, m => m.Title.StartsWith("Cats"));
+        }
+
+        [Fact]
+        public void AConfigThatCannotBeReadEndsTheStart()
+        {
+            File.WriteAllText(ConfigFile, "{ not json");
+            var start = new ProcessStartInfo(Environment.ProcessPath, Path.Combine(AppContext.BaseDirectory, "Example.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+
+            using Process example = Process.Start(start);
+            example.StandardInput.Close();
+            string output = example.StandardOutput.ReadToEnd() + example.StandardError.ReadToEnd();
+            example.WaitForExit();
+
+            Assert.Contains("Timed Messages configuration files could not be loaded.", output);
+            Assert.NotEqual(0, example.ExitCode);
         }
     }
 }
