@@ -211,7 +211,7 @@ namespace Eco.Welbeto.Timed.Commands
         [ChatSubCommand("timer", "Changes the default timer of the message.", "timer-Minutes", ChatAuthorizationLevel.Admin)]
         public static void TimerMinutes(User user, string title, float timer)
         {
-            var fnName = "timed-SchedTime";
+            var fnName = "timerMinutes";
 
             var msgTitle = Helpers.SanitizeTitle(title);
 

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Eco.Gameplay.Players;
 using Eco.Shared.Utils;
 using NLog;
@@ -41,7 +40,7 @@ namespace Eco.Welbeto.Helpers
     {
         public static void SendAll(string text)
         {
-            UserManager.OnlineUsers.ToList().ForEach(u => u.Player.Msg(text));
+            UserManager.OnlineUsers.ForEach(u => u.Player.Msg(text));
         }
 
         public static void SendPlayerConf(User user, params string[] lines)
