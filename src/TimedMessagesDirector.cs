@@ -65,8 +65,8 @@ namespace Eco.Welbeto.Timed
         {
             try
             {
-                // Returns null on failure, and callers must handle that. ReloadConfig will store
-                // the null.
+                // Returns null on failure, and callers must handle that. ReloadConfig keeps the
+                // running config then.
                 return FileManager<Config>.ReadTypeHandledFromFile(Defaults.configsPath, Config.configFileName);
             }
             catch (Exception ex)
@@ -79,7 +79,7 @@ namespace Eco.Welbeto.Timed
         public static void ReloadConfig()
         {
             // Replaces the whole object, so worker threads read the new lists on their next pass.
-            Config = LoadConfig();
+            Config = LoadConfig() ?? Config;
         }
 
 

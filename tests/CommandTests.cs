@@ -123,6 +123,10 @@ namespace Tests
 
             Assert.Contains("New name is the same as the old one.", Run("/timer-Rename Kittens, KITTENS"));
             Assert.Contains("New name is the same as the old one.", Run("/sched-Rename Officers, Officers"));
+            Assert.Contains("This message already exists.", Run("/timer-Rename Kittens, read rules reminder"));
+            Assert.Contains("This message already exists.", Run("/sched-Rename Officers, Restart Announcement 5 min to reboot"));
+            Assert.Single(Config.TimerMessages, m => m.Title == "Kittens");
+            Assert.Single(Config.ScheduledMessages, m => m.Title == "Officers");
         }
 
         [Fact]
@@ -191,6 +195,8 @@ namespace Tests
             Config running = Config;
             File.WriteAllText(ConfigFile, "{ not json");
             Assert.Contains("Configuration was NOT changed.", Run("/timer-reload"));
+            Assert.Same(running, Config);
+            TimedMessagesDirector.ReloadConfig();
             Assert.Same(running, Config);
         }
 

@@ -370,6 +370,12 @@ namespace Eco.Welbeto.Timed.Commands
                 return;
             }
 
+            if (Helpers.TimedMessageExistsExact(newTitle1, Config.Type.Scheduled))
+            {
+                Errors.ErrorMsgAlreadyExists(user, thisCmd);
+                return;
+            }
+
             // The old title is kept before the mutation so the confirmation can name the message
             // as it was.
             var oldTitle = target.Title;

@@ -309,8 +309,8 @@ namespace Eco.Welbeto.Timed.Commands
             var oldTitle = Helpers.SanitizeTitle(title);
             var msgTitle = Helpers.SanitizeTitle(newTitle);
 
-            // The duplicate check and the lookup use the old title. The new title is only compared
-            // against the matched message's own title.
+            // The duplicate check and the lookup use the old title. The new title is then compared
+            // against the matched message's own title, and refused if another message has it.
             if (Helpers.IsMultipleMsg(oldTitle, Config.Type.Timer))
             {
                 ErrorMultipleMsgs(user, fnName, oldTitle);
@@ -329,6 +329,12 @@ namespace Eco.Welbeto.Timed.Commands
             if (msgTitle.Equals(timerMsg.Title, StringComparison.OrdinalIgnoreCase))
             {
                 ErrorSameName(user, fnName);
+                return;
+            }
+
+            if (Helpers.TimedMessageExistsExact(msgTitle, Config.Type.Timer))
+            {
+                ErrorMsgAlreadyExists(user, fnName);
                 return;
             }
 
