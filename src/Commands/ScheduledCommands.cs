@@ -77,9 +77,13 @@ namespace Eco.Welbeto.Timed.Commands
                 if (!Helpers.ModuleMsgListEmpty(Config.Type.Scheduled))
                 {
                     // ToList takes a snapshot, so the two passes below see the same ordering even
-                    // if the shared list changes while this runs. The snapshot is taken without
-                    // the list lock.
-                    var msgList = TimedMessagesDirector.Config.ScheduledMessages.OrderBy(m => m.TimeLeft).ToList();
+                    // if the shared list changes while this runs. The snapshot is taken under the
+                    // list lock.
+                    List<ScheduledMessage> msgList;
+                    lock (TimedMessagesDirector.schedListLocker)
+                    {
+                        msgList = TimedMessagesDirector.Config.ScheduledMessages.OrderBy(m => m.TimeLeft).ToList();
+                    }
 
                     // The header uses DateTime.Now, the server's local clock in 24-hour form, so
                     // admins can compare it with the trigger times.

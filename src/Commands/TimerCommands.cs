@@ -85,7 +85,11 @@ namespace Eco.Welbeto.Timed.Commands
 
             // Sorting by TimeLeft lists the message that fires soonest first. Active messages are
             // printed before inactive ones.
-            List<TimerMessage> timerMsgs = TimedMessagesDirector.Config.TimerMessages.OrderBy(m => m.TimeLeft).ToList();
+            List<TimerMessage> timerMsgs;
+            lock (TimedMessagesDirector.timerListLocker)
+            {
+                timerMsgs = TimedMessagesDirector.Config.TimerMessages.OrderBy(m => m.TimeLeft).ToList();
+            }
 
             string timeMsg = LocalizeFormat("{0}It is now {1}{2}{3} server time.{4}",
                 "<size=26>", "<color=yellow>", DateTime.Now.ToString("HH:mm"), "</color>", "</size>");

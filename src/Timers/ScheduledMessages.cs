@@ -15,12 +15,17 @@ namespace Eco.Welbeto.Timed.Timers
     /// </summary>
     internal class ScheduledMessages
     {
+        // Each pass reads a copy taken under the list lock, so a command that adds or deletes a
+        // message does not change the list while the pass reads it.
         private static List<ScheduledMessage> messagesList = new List<ScheduledMessage>();
 
         public static void Initializer()
         {
             //check if no null and any scheduled messages are set
-            messagesList = TimedMessagesDirector.Config.ScheduledMessages;
+            lock (TimedMessagesDirector.schedListLocker)
+            {
+                messagesList = TimedMessagesDirector.Config.ScheduledMessages?.ToList();
+            }
             // Only entries that are active and not yet initiated get armed, so repeated calls
             // leave running countdowns untouched.
             if (messagesList != null && messagesList.Count > 0 && messagesList.Any(m => m.Initiated == false && m.Active == true))
@@ -47,7 +52,10 @@ namespace Eco.Welbeto.Timed.Timers
         public static void Triggerer()
         {
             //check if no null and any scheduled messages are initiated and their time to run is right now
-            messagesList = TimedMessagesDirector.Config.ScheduledMessages;
+            lock (TimedMessagesDirector.schedListLocker)
+            {
+                messagesList = TimedMessagesDirector.Config.ScheduledMessages?.ToList();
+            }
             // Due entries are picked by Helpers.CheckScheduledTrigger, not by a TimeLeft check
             // here.
             if (messagesList != null && messagesList.Count > 0 && messagesList.Any(m => m.Initiated == true && m.Active == true && Helpers.CheckScheduledTrigger(m)))
@@ -74,19 +82,22 @@ namespace Eco.Welbeto.Timed.Timers
 
                     if (sMessage.ShowAsPopUp == true)
                     {
-                        // One failing user aborts the ForEach, so the users after it get no panel
-                        // for this message.
-                        try
+                        // Each user is tried on its own, so a failing user does not stop the
+                        // panel for the users after it.
+                        UserManager.OnlineUsers.ForEach(p =>
                         {
-                            UserManager.OnlineUsers.ForEach(p => p.Player.OpenInfoPanel(
-                            Textual.LocalizeStr("Server Announcement"),
-                            sMessage.Message,
-                            p.Name + "announcement"));
-                        }
-                        catch (Exception exc)
-                        {
-                            Errors.ErrorConsoleUIUserOffline(exc);
-                        }
+                            try
+                            {
+                                p.Player.OpenInfoPanel(
+                                Textual.LocalizeStr("Server Announcement"),
+                                sMessage.Message,
+                                p.Name + "announcement");
+                            }
+                            catch (Exception exc)
+                            {
+                                Errors.ErrorConsoleUIUserOffline(exc);
+                            }
+                        });
                     }
                 }
             }
@@ -97,7 +108,10 @@ namespace Eco.Welbeto.Timed.Timers
         /// </summary>
         public static void Ticker()
         {
-            messagesList = TimedMessagesDirector.Config.ScheduledMessages;
+            lock (TimedMessagesDirector.schedListLocker)
+            {
+                messagesList = TimedMessagesDirector.Config.ScheduledMessages?.ToList();
+            }
             bool listIsGood = messagesList != null && messagesList.Count > 0;
             // Computed before the disable step below, but the decrement re-filters on Initiated,
             // so entries disabled this call are not counted down.

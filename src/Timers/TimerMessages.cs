@@ -14,12 +14,17 @@ namespace Eco.Welbeto.Timed.Timers
     /// </summary>
     public class TimerMessages
     {
+		// Each pass reads a copy taken under the list lock, so a command that adds or deletes a
+		// message does not change the list while the pass reads it.
 		private static List<TimerMessage> messagesList = new List<TimerMessage>();
 
 		public static void Initializer()
 		{
 			//check if null and any timermessages set
-			messagesList = TimedMessagesDirector.Config.TimerMessages;
+			lock (TimedMessagesDirector.timerListLocker)
+			{
+				messagesList = TimedMessagesDirector.Config.TimerMessages?.ToList();
+			}
 
 			if (messagesList != null && messagesList.Count > 0 && messagesList.Any(m => m.Initiated == false && m.Active == true))
 			{
@@ -40,7 +45,10 @@ namespace Eco.Welbeto.Timed.Timers
 		public static void Triggerer()
 		{
 			//check if null and any timermessages are ready
-			messagesList = TimedMessagesDirector.Config.TimerMessages;
+			lock (TimedMessagesDirector.timerListLocker)
+			{
+				messagesList = TimedMessagesDirector.Config.TimerMessages?.ToList();
+			}
 
 			// TimeLeft can drop below zero between checks, so anything at or under zero counts as
 			// due.
@@ -60,19 +68,22 @@ namespace Eco.Welbeto.Timed.Timers
                 {
 					if (message.ShowAsPopup == true)
 					{
-							try
+							// Each user is tried on its own, so a failing user does not stop
+							// the pop-up for the users after it.
+							UserManager.OnlineUsers.ForEach(p =>
 							{
-								// A failing user stops the ForEach, so later users miss this
-								// pop-up.
-								UserManager.OnlineUsers.ForEach(p => p.Player.OpenInfoPanel(
-								Textual.LocalizeStr("Server Announcement"),
-								message.Message,
-								p.Name + "announcement"));
-							}
-							catch (Exception exc)
-							{
-								Errors.ErrorConsoleUIUserOffline(exc);
-							}
+								try
+								{
+									p.Player.OpenInfoPanel(
+									Textual.LocalizeStr("Server Announcement"),
+									message.Message,
+									p.Name + "announcement");
+								}
+								catch (Exception exc)
+								{
+									Errors.ErrorConsoleUIUserOffline(exc);
+								}
+							});
 					}
 				}
 
@@ -82,7 +93,10 @@ namespace Eco.Welbeto.Timed.Timers
 
 		public static void Ticker()
 		{
-			messagesList = TimedMessagesDirector.Config.TimerMessages;
+			lock (TimedMessagesDirector.timerListLocker)
+			{
+				messagesList = TimedMessagesDirector.Config.TimerMessages?.ToList();
+			}
 			bool listIsGood = messagesList != null && messagesList.Count > 0;
 			// Unlike the scheduled runner, this also requires Active.
 			bool anyAreInitiated = listIsGood && messagesList.Any(m => m.Initiated == true && m.Active == true);
