@@ -412,8 +412,8 @@ namespace Eco.Welbeto.Timed.Commands
 
             var msgTitle = Helpers.SanitizeTitle(title);
 
-            // Changing a running timer needs the module to be enabled. Activation toggling checks
-            // the same flag at 428.
+            // Changing a running timer needs the module to be enabled. timer-Active checks the
+            // same flag.
             if (TimedMessagesDirector.Config.TimerMessagesEnabled == false)
             {
                 ErrorModuleDisabled(user, fnName);
@@ -592,7 +592,7 @@ namespace Eco.Welbeto.Timed.Commands
                 "<color=yellow>" + timerMsg.Title + "</color></size>", 1));
 
             // The next-trigger text is only computed for active messages. For inactive ones it
-            // stays empty and its row is skipped at 553.
+            // stays empty and its row is skipped below.
             if (timerMsg.Active)
             {
                 nextTrigTxt = Textual.LocalizeStr("Next trigger in");
@@ -606,8 +606,7 @@ namespace Eco.Welbeto.Timed.Commands
                     "<color=red>" + Textual.LocalizeStr("disabled") + "</color>", 1));
 
             windowTxt.AppendLine(""); // Spacer
-            // The size tag opened on the title row closes at the end of the Default Timer row, so
-            // the rows in between inherit size 26.
+            // Each row opens its own size 26 tag, so no row relies on the tag of another.
             windowTxt.AppendLine(TextDisplayColumn("<size=26><color=white>" + popUpTxt + ": </color>", 1,
                 "<color=yellow>" + timerMsg.ShowAsPopup.ToString() + "</color>", 1));
             windowTxt.AppendLine(TextDisplayColumn("<size=26><color=white>" + defTimerTxt + ": </color>", 2,
