@@ -116,15 +116,15 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "schedAdd";
 
-            var title1 = Helpers.SanitizeTitle(title);
+            var titleSanitized = Helpers.SanitizeTitle(title);
             // The message body goes through the same sanitizer as titles, so the title rules also
             // apply to the text.
-            var msgText1 = Helpers.SanitizeTitle(msgText);
+            var msgTextSanitized = Helpers.SanitizeTitle(msgText);
 
             // Duplicate check on the sanitized title with an exact match. This runs before the
             // range checks, so a duplicate title is reported first even if the time is also
             // invalid.
-            if (Helpers.TimedMessageExistsExact(title1, Config.Type.Scheduled))
+            if (Helpers.TimedMessageExistsExact(titleSanitized, Config.Type.Scheduled))
             {
                 Errors.ErrorMsgAlreadyExists(user, thisCmd);
                 return;
@@ -148,10 +148,10 @@ namespace Eco.Welbeto.Timed.Commands
             // for Active.
             var newMsg = new ScheduledMessage
             {
-                Title = title1,
+                Title = titleSanitized,
                 Hour = hour,
                 Minutes = minutes,
-                Message = msgText1,
+                Message = msgTextSanitized,
                 ShowAsPopUp = showAsPopUp,
             };
 
@@ -183,7 +183,7 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "schedDel";
 
-            var title1 = Helpers.SanitizeTitle(title);
+            var titleSanitized = Helpers.SanitizeTitle(title);
 
             if (!TimedMessagesDirector.Config.ScheduledMessagesEnabled)
             {
@@ -193,14 +193,14 @@ namespace Eco.Welbeto.Timed.Commands
 
             // Refuses when the title matches more than one message, so an ambiguous title never
             // deletes an arbitrary one. This check must run before the single-match lookup below.
-            if (Helpers.IsMultipleMsg(title1, Config.Type.Scheduled))
+            if (Helpers.IsMultipleMsg(titleSanitized, Config.Type.Scheduled))
             {
-                Errors.ErrorMultipleMsgs(user, thisCmd, title1);
+                Errors.ErrorMultipleMsgs(user, thisCmd, titleSanitized);
                 return;
             }
 
 
-            var target = Helpers.GetMatchScheduledMessage(title1);
+            var target = Helpers.GetMatchScheduledMessage(titleSanitized);
 
             if (target == null)
             {
@@ -234,7 +234,7 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "schedTime";
 
-            var title1 = Helpers.SanitizeTitle(title);
+            var titleSanitized = Helpers.SanitizeTitle(title);
 
             if (hour < 0 || hour > 23)
             {
@@ -248,14 +248,14 @@ namespace Eco.Welbeto.Timed.Commands
                 return;
             }
 
-            if (Helpers.IsMultipleMsg(title1, Config.Type.Scheduled))
+            if (Helpers.IsMultipleMsg(titleSanitized, Config.Type.Scheduled))
             {
-                Errors.ErrorMultipleMsgs(user, thisCmd, title1);
+                Errors.ErrorMultipleMsgs(user, thisCmd, titleSanitized);
                 return;
             }
 
 
-            var target = Helpers.GetMatchScheduledMessage(title1);
+            var target = Helpers.GetMatchScheduledMessage(titleSanitized);
 
             if (target == null)
             {
@@ -295,7 +295,7 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "schedPopUp";
 
-            var title1 = Helpers.SanitizeTitle(title);
+            var titleSanitized = Helpers.SanitizeTitle(title);
 
             if (!TimedMessagesDirector.Config.ScheduledMessagesEnabled)
             {
@@ -303,14 +303,14 @@ namespace Eco.Welbeto.Timed.Commands
                 return;
             }
 
-            if (Helpers.IsMultipleMsg(title1, Config.Type.Scheduled))
+            if (Helpers.IsMultipleMsg(titleSanitized, Config.Type.Scheduled))
             {
-                Errors.ErrorMultipleMsgs(user, thisCmd, title1);
+                Errors.ErrorMultipleMsgs(user, thisCmd, titleSanitized);
                 return;
             }
 
 
-            var target = Helpers.GetMatchScheduledMessage(title1);
+            var target = Helpers.GetMatchScheduledMessage(titleSanitized);
 
             if (target == null)
             {
@@ -342,8 +342,8 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "schedRename";
 
-            var title1 = Helpers.SanitizeTitle(title);
-            var newTitle1 = Helpers.SanitizeTitle(newTitle);
+            var titleSanitized = Helpers.SanitizeTitle(title);
+            var newTitleSanitized = Helpers.SanitizeTitle(newTitle);
 
             if (!TimedMessagesDirector.Config.ScheduledMessagesEnabled)
             {
@@ -351,14 +351,14 @@ namespace Eco.Welbeto.Timed.Commands
                 return;
             }
 
-            if (Helpers.IsMultipleMsg(title1, Config.Type.Scheduled))
+            if (Helpers.IsMultipleMsg(titleSanitized, Config.Type.Scheduled))
             {
-                Errors.ErrorMultipleMsgs(user, thisCmd, title1);
+                Errors.ErrorMultipleMsgs(user, thisCmd, titleSanitized);
                 return;
             }
 
 
-            var target = Helpers.GetMatchScheduledMessage(title1);
+            var target = Helpers.GetMatchScheduledMessage(titleSanitized);
 
             if (target == null)
             {
@@ -368,13 +368,13 @@ namespace Eco.Welbeto.Timed.Commands
 
             // The same-name check ignores case, so changing only the letter case is rejected as
             // the same name.
-            if (newTitle1.Equals(target.Title, StringComparison.OrdinalIgnoreCase))
+            if (newTitleSanitized.Equals(target.Title, StringComparison.OrdinalIgnoreCase))
             {
                 Errors.ErrorSameName(user, thisCmd);
                 return;
             }
 
-            if (Helpers.TimedMessageExistsExact(newTitle1, Config.Type.Scheduled))
+            if (Helpers.TimedMessageExistsExact(newTitleSanitized, Config.Type.Scheduled))
             {
                 Errors.ErrorMsgAlreadyExists(user, thisCmd);
                 return;
@@ -386,7 +386,7 @@ namespace Eco.Welbeto.Timed.Commands
 
             lock (TimedMessagesDirector.schedListLocker)
             {
-                target.Title = newTitle1;
+                target.Title = newTitleSanitized;
                 Helpers.GetMatchScheduledMessage(target).Title = target.Title;
             }
 
@@ -395,8 +395,8 @@ namespace Eco.Welbeto.Timed.Commands
                 TimedMessagesDirector.SaveConfig();
             }
 
-            // The confirmation shows the raw newTitle argument, while the stored title is the
-            // sanitized newTitle1, so the two can differ.
+            // The confirmation shows the raw newTitle argument, while the stored title is
+            // newTitleSanitized, so the two can differ.
             var newTitleInfo = Textual.LocalizeFormat("New title of {0}{1}{2} has been set for message: {3}{4}{5}", "<color=yellow>", newTitle, "</color>", "<color=green>", oldTitle, "</color>");
             Chat.SendPlayerConf(user, newTitleInfo);
         }
@@ -411,7 +411,7 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "schedActive";
 
-            var title1 = Helpers.SanitizeTitle(title);
+            var titleSanitized = Helpers.SanitizeTitle(title);
 
             if (!TimedMessagesDirector.Config.ScheduledMessagesEnabled)
             {
@@ -419,13 +419,13 @@ namespace Eco.Welbeto.Timed.Commands
                 return;
             }
 
-            if (Helpers.IsMultipleMsg(title1, Config.Type.Scheduled))
+            if (Helpers.IsMultipleMsg(titleSanitized, Config.Type.Scheduled))
             {
-                Errors.ErrorMultipleMsgs(user, thisCmd, title1);
+                Errors.ErrorMultipleMsgs(user, thisCmd, titleSanitized);
                 return;
             }
 
-            var target = Helpers.GetMatchScheduledMessage(title1);
+            var target = Helpers.GetMatchScheduledMessage(titleSanitized);
 
             if (target == null)
             {
@@ -457,8 +457,8 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "schedText";
 
-            var title1 = Helpers.SanitizeTitle(title);
-            var newText1 = Helpers.SanitizeTitle(newText);
+            var titleSanitized = Helpers.SanitizeTitle(title);
+            var newTextSanitized = Helpers.SanitizeTitle(newText);
 
             if (!TimedMessagesDirector.Config.ScheduledMessagesEnabled)
             {
@@ -466,14 +466,14 @@ namespace Eco.Welbeto.Timed.Commands
                 return;
             }
 
-            if (Helpers.IsMultipleMsg(title1, Config.Type.Scheduled))
+            if (Helpers.IsMultipleMsg(titleSanitized, Config.Type.Scheduled))
             {
-                Errors.ErrorMultipleMsgs(user, thisCmd, title1);
+                Errors.ErrorMultipleMsgs(user, thisCmd, titleSanitized);
                 return;
             }
 
 
-            var target = Helpers.GetMatchScheduledMessage(title1);
+            var target = Helpers.GetMatchScheduledMessage(titleSanitized);
 
             if (target == null)
             {
@@ -484,7 +484,7 @@ namespace Eco.Welbeto.Timed.Commands
 
             lock (TimedMessagesDirector.schedListLocker)
             {
-                target.Message = newText1;
+                target.Message = newTextSanitized;
                 Helpers.GetMatchScheduledMessage(target).Message = target.Message;
             }
 
@@ -508,16 +508,16 @@ namespace Eco.Welbeto.Timed.Commands
         {
             var thisCmd = "sched-ShowMsg";
 
-            var title1 = Helpers.SanitizeTitle(title);
+            var titleSanitized = Helpers.SanitizeTitle(title);
 
-            if (Helpers.IsMultipleMsg(title1, Config.Type.Scheduled))
+            if (Helpers.IsMultipleMsg(titleSanitized, Config.Type.Scheduled))
             {
-                Errors.ErrorMultipleMsgs(user, thisCmd, title1);
+                Errors.ErrorMultipleMsgs(user, thisCmd, titleSanitized);
                 return;
             }
 
 
-            var target = Helpers.GetMatchScheduledMessage(title1);
+            var target = Helpers.GetMatchScheduledMessage(titleSanitized);
 
             if (target == null)
             {

@@ -244,8 +244,8 @@ namespace Eco.Welbeto.Timed.Commands
 
                 // The entry returned for this message object gets the same value, so both
                 // references agree before the config is saved.
-                var x = Helpers.GetMatchTimerMessage(timerMsg);
-                x.TimerMinutes = timerMsg.TimerMinutes;
+                var msg = Helpers.GetMatchTimerMessage(timerMsg);
+                msg.TimerMinutes = timerMsg.TimerMinutes;
             }
 
             lock (TimedMessagesDirector.configSaveLocker)

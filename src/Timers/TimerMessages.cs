@@ -28,16 +28,16 @@ namespace Eco.Welbeto.Timed.Timers
 
 			if (messagesList != null && messagesList.Count > 0 && messagesList.Any(m => m.Initiated == false && m.Active == true))
 			{
-				var tInms = messagesList.FindAll(tmu => tmu.Initiated == false && tmu.Active == true);
+				var toInitiate = messagesList.FindAll(tmu => tmu.Initiated == false && tmu.Active == true);
 
 				lock (TimedMessagesDirector.timerListLocker)
 				{
 					//init timer
-					tInms.ForEach(tmu => tmu.TimeLeft = tmu.TimerMinutes*60000);
-					tInms.ForEach(tmu => tmu.Initiated = true);
+					toInitiate.ForEach(tmu => tmu.TimeLeft = tmu.TimerMinutes*60000);
+					toInitiate.ForEach(tmu => tmu.Initiated = true);
 				}
 
-				tInms.ForEach(i => Textual.WriteLine(Textual.LocalizeFormat("Initialized Timer Message: {0}", i.Title), true, Log.LogType.Console));
+				toInitiate.ForEach(i => Textual.WriteLine(Textual.LocalizeFormat("Initialized Timer Message: {0}", i.Title), true, Log.LogType.Console));
 
 			}
 		}
@@ -54,17 +54,17 @@ namespace Eco.Welbeto.Timed.Timers
 			// due.
 			if (messagesList != null && messagesList.Count > 0 && messagesList.Any(m => m.Initiated == true && m.Active == true && m.TimeLeft <= 0))
 			{
-				var tMs = messagesList.FindAll(m => m.Initiated == true && m.Active == true && m.TimeLeft <= 0);
+				var toTrigger = messagesList.FindAll(m => m.Initiated == true && m.Active == true && m.TimeLeft <= 0);
 
 				lock (TimedMessagesDirector.timerListLocker)
 				{
 					//reset interval for next triggering
-					tMs.ForEach(m2 => m2.TimeLeft = m2.TimerMinutes*60000);
+					toTrigger.ForEach(m => m.TimeLeft = m.TimerMinutes*60000);
 					//send chat message
-					tMs.ForEach(m1 => Chat.SendAll("<size=24><color=yellow>SERVER: </color><color=white>" + m1.Message));
+					toTrigger.ForEach(m => Chat.SendAll("<size=24><color=yellow>SERVER: </color><color=white>" + m.Message));
 				}
 
-				foreach (var message in tMs)
+				foreach (var message in toTrigger)
                 {
 					if (message.ShowAsPopup == true)
 					{
