@@ -94,18 +94,18 @@ namespace Eco.Welbeto.Timed.Commands
             string timeMsg = LocalizeFormat("{0}It is now {1}{2}{3} server time.{4}",
                 "<size=26>", "<color=yellow>", DateTime.Now.ToString("HH:mm"), "</color>", "</size>");
 
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { timeMsg });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, timeMsg);
 
             if (timerMsgs.Any(x => x.Active))
                 timerMsgs.Where(me => me.Active).ForEach(me =>
                     {
-                        Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { Helpers.FormatTimeTimers(me) });
+                        Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, Helpers.FormatTimeTimers(me));
                         return;
                     });
 
             if (timerMsgs.Any(m => m.Active == false))
                 timerMsgs.Where(me => me.Active == false).ForEach(me => {
-                    Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { Helpers.FormatMsgDisabled(me.Title) });
+                    Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, Helpers.FormatMsgDisabled(me.Title));
                     return;
                 });
             return;
@@ -165,7 +165,7 @@ namespace Eco.Welbeto.Timed.Commands
             var answerTxt = LocalizeFormat("Added new timer message: {0}{1}{2}, with timer every {3}{4}{5} minutes, show as PopUp: {6}{7}{8}",
                 "<color=green>", tmMsg.Title, "</color>", "<color=yellow>", tmMsg.TimerMinutes.ToString(), "</color>",
                 "<color=yellow>", showAsPopUp.ToString(), "</color>");
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
 
             return;
         }
@@ -206,7 +206,7 @@ namespace Eco.Welbeto.Timed.Commands
 
             string answerTxt = LocalizeFormat("Deleted message: {0}{1}{2}", 
                 "<color=green>", timerMsg.Title, "</color>");
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
             
             return;
         }
@@ -255,7 +255,7 @@ namespace Eco.Welbeto.Timed.Commands
             
             var answerTxt = LocalizeFormat("Set new timer of {0}{1}{2} minutes for message: {3}{4}{5}",
                 "<color=yellow>", timer.ToString(), "</color>", "<color=green>", timerMsg.Title, "</color>");
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
 
             return;
         }
@@ -299,7 +299,7 @@ namespace Eco.Welbeto.Timed.Commands
             
             string answerTxt = LocalizeFormat("Set ShowAsPopup attribute to {0}{1}{2} for message: {3}{4}{5}",
                 "<color=yellow>", trueFalse.ToString(), "</color>", "<color=green>", timerMsg.Title, "</color>");
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
 
             return;
         }
@@ -357,7 +357,7 @@ namespace Eco.Welbeto.Timed.Commands
             
             string answerTxt = LocalizeFormat("New title of {0}{1}{2} has been set.",
                 "<color=yellow>", msgTitle, "</color>");
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
 
             return;
         }
@@ -399,7 +399,7 @@ namespace Eco.Welbeto.Timed.Commands
             
             string answerTxt = LocalizeFormat("New text: '{0}' has been set for message: {1}{2}{3}",
                 msgText, "<color=green>", timerMsg.Title, "</color>");
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
 
             return;
         }
@@ -465,7 +465,7 @@ namespace Eco.Welbeto.Timed.Commands
             
             string answerTxt = LocalizeFormat("Set time left of {0}{1}{2} minutes for message: {3}{4}{5}",
                 "<color=yellow>", newTimer.ToString(), "</color>", "<color=green>", timerMsg.Title, "</color>");
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
 
             return;
         }
@@ -513,7 +513,7 @@ namespace Eco.Welbeto.Timed.Commands
             string answerTxt = LocalizeFormat("Set active status to: {0}{1}{2} for message: {3}{4}{5}",
                 "<color=yellow>", active.ToString(), "</color>", "<color=green>", timerMsg.Title, "</color>");
 
-            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { answerTxt });
+            Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, answerTxt);
 
             return;
 
@@ -546,7 +546,7 @@ namespace Eco.Welbeto.Timed.Commands
                 TimedMessagesDirector.ReloadConfig();
 
                 var sndMsg = LocalizeStr("Configuration has been reloaded. Timers on timer messages have been reset.");
-                Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, new string[] { sndMsg });
+                Eco.Welbeto.Helpers.Chat.SendPlayerConf(user, sndMsg);
             }
             
             return;
