@@ -5,7 +5,6 @@ using System.Text;
 using Eco.Core.Plugins.Interfaces;
 using Eco.Gameplay.Players;
 using Eco.Gameplay.Systems.Chat;
-using Eco.Gameplay.Systems.Tooltip;
 using Eco.Welbeto.Helpers;
 using Eco.Welbeto.Timed.Entities;
 using Eco.Shared.Utils;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Eco.Gameplay.Players;
 using Eco.Gameplay.Systems.Chat;
-using Eco.Gameplay.Utils;
 using Eco.Welbeto.Helpers;
 using Eco.Welbeto.Timed.Entities;
 using Eco.Shared.Utils;

@@ -1,5 +1,5 @@
-// Stand-in for the game server's API (the host is not rebuilt): shared utilities, the marker for
-// runtime state kept out of saved files, and namespaces the plug-in imports without using.
+// Stand-in for the game server's API (the host is not rebuilt): shared utilities and the marker for
+// runtime state kept out of saved files.
 using System;
 using System.Collections.Generic;
 
@@ -19,20 +19,6 @@ namespace Eco.Shared.Serialization
 {
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class JsonIgnoreAttribute : Attribute
-    {
-    }
-}
-
-namespace Eco.Gameplay.Utils
-{
-    internal class Imported
-    {
-    }
-}
-
-namespace Eco.Gameplay.Systems.Tooltip
-{
-    internal class Imported
     {
     }
 }
